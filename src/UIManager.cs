@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class UIManager : MonoBehaviour
+{
+	// Use this for initialization
+	void Start ()
+	{
+	}
+
+	public void StartGame ()
+	{
+		Application.LoadLevel ("game");
+	
+	}
+}

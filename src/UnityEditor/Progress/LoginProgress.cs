@@ -1,0 +1,10 @@
+using UnityEngine;
+namespace UnityEditor.Progress
+{
+	public class LoginProgress : MonoBehaviour
+	{
+		public LoginProgress()
+		{
+		}
+	}
+}

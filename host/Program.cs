@@ -102,6 +102,9 @@ public static class Program
 		}
 		Vector3 p = go.transform.position;
 		screen.Append (indent + go.name + " (" + Math.Round (p.x) + ", " + Math.Round (p.y) + ")");
+		if (go.transform.localScale.x != 1) {
+			screen.Append (" scale " + Math.Round (go.transform.localScale.x, 2));
+		}
 		foreach (Component c in go.GetComponents<Component> ()) {
 			if (c is Text) {
 				screen.Append (" text \"" + ((Text)c).text + "\"");

@@ -5,6 +5,7 @@
  * them, since Start runs in creation order. Sprites and clips are blank named placeholders.
  */
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,7 +15,7 @@ public static class Scenes
 {
 	public static void register ()
 	{
-		SceneManager.scenes.AddRange (new string[] { "Main", "SelectPackage", "SelectLevel", "PlayGame", "HowToPlay", "MoreGame" });
+		SceneManager.scenes = new List<string> { "Main", "SelectPackage", "SelectLevel", "PlayGame", "HowToPlay", "MoreGame" };
 		SceneManager.build = build;
 	}
 
@@ -79,13 +80,15 @@ public static class Scenes
 	{
 		GameObject playGame = obj ("PlayGame", null);
 		Action<dynamic> mainGame = p => p.mainGame = playGame;
-		script<PopupQuitGame> (obj ("popupQuitGame", null), mainGame);
-		script<PopupResetGame> (obj ("popupResetGame", null), mainGame);
-		script<PopupEndGame> (obj ("popupEndGame", null), mainGame);
-		script<PopupRemindLogin> (obj ("popupRemindLogin", null), mainGame);
-		script<PopupAlertInfoHint> (obj ("popupAlertInfoHint", null), mainGame);
-		script<PopupAlertNotHint> (obj ("popupAlertNotHint", null), mainGame);
-		script<PopupAlertMessage> (obj ("popupAlertMessage", null), mainGame);
+		GameObject[] popups = {
+			script<PopupQuitGame> (obj ("popupQuitGame", null), mainGame).gameObject,
+			script<PopupResetGame> (obj ("popupResetGame", null), mainGame).gameObject,
+			script<PopupEndGame> (obj ("popupEndGame", null), mainGame).gameObject,
+			script<PopupRemindLogin> (obj ("popupRemindLogin", null), mainGame).gameObject,
+			script<PopupAlertInfoHint> (obj ("popupAlertInfoHint", null), mainGame).gameObject,
+			script<PopupAlertNotHint> (obj ("popupAlertNotHint", null), mainGame).gameObject,
+			script<PopupAlertMessage> (obj ("popupAlertMessage", null), mainGame).gameObject
+		};
 		script<PlayGameSreen> (playGame, s => {
 			foreach (FieldInfo field in typeof(PlayGameSreen).GetFields ()) {
 				string name = field.Name;
@@ -98,13 +101,9 @@ public static class Scenes
 					field.SetValue (s, piece);
 				}
 			}
-			s.popupQuitGame = GameObject.Find ("popupQuitGame");
-			s.popupResetGame = GameObject.Find ("popupResetGame");
-			s.popupEndGame = GameObject.Find ("popupEndGame");
-			s.popupRemindLogin = GameObject.Find ("popupRemindLogin");
-			s.popupAlertInfoHint = GameObject.Find ("popupAlertInfoHint");
-			s.popupAlertNotHint = GameObject.Find ("popupAlertNotHint");
-			s.popupAlertMessage = GameObject.Find ("popupAlertMessage");
+			foreach (GameObject popup in popups) {
+				typeof(PlayGameSreen).GetField (popup.name).SetValue (s, popup);
+			}
 			s.gameContent = obj ("gameContent", s.transform);
 			s.gameContent.transform.position = new Vector3 (158, 1500, 0);
 			s.avatar = obj ("avatar", s.transform);

@@ -9,7 +9,7 @@ public class UIManager : MonoBehaviour
 
 	public void StartGame ()
 	{
-		Application.LoadLevel ("game");
+		Application.LoadLevel ("PlayGame");
 	
 	}
 }

@@ -535,7 +535,12 @@ public class Database
         }
     }
     
+    /// <summary>
+    /// Keeps the latest log line in row 1 of np_log, where getLog reads it.
+    /// </summary>
     public void updateLog(string l) {
+        SqliteDatabase sqlDB = new SqliteDatabase(this.filePathDatabase);
+        sqlDB.ExecuteNonQuery("UPDATE np_log SET log = @p0 WHERE id = 1", l);
     }
 
     /// <summary>

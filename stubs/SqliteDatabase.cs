@@ -86,7 +86,10 @@ public class SqliteDatabase
 		return table;
 	}
 
-	public void ExecuteNonQuery(string query)
+	/// <summary>
+	/// Runs the statement, binding values to @p0, @p1, ... in order.
+	/// </summary>
+	public void ExecuteNonQuery(string query, params object[] values)
 	{
 		using (SqliteConnection connection = new SqliteConnection(connectionString))
 		{
@@ -94,6 +97,8 @@ public class SqliteDatabase
 			using (SqliteCommand command = connection.CreateCommand())
 			{
 				command.CommandText = query;
+				for (int i = 0; i < values.Length; i++)
+					command.Parameters.AddWithValue("@p" + i, values[i]);
 				command.ExecuteNonQuery();
 			}
 		}

@@ -45,8 +45,9 @@ public class GameTest : IDisposable
 	protected static void startServer ()
 	{
 		if (server == null) {
-			server = new GameServer (new Uri (Constants.LINK_LOGIN).Port);
-			server.start ();
+			GameServer s = new GameServer (new Uri (Constants.LINK_LOGIN).Port);
+			s.start ();
+			server = s;
 		}
 	}
 

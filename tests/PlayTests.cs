@@ -153,6 +153,21 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void everyLevelIsWonByItsHint ()
+	{
+		for (int level = 1; level <= Database.SharedInstance.countAllLevel (); level++) {
+			GlobalVar.SharedInstance.user.setGolds (100);
+			GlobalVar.SharedInstance.user.saveInfoToCache ();
+			play (level);
+			run ("click popupRemindLogin/btnNo", "click btnHint", "click popupAlertInfoHint/btnYes");
+			for (int t = 0; t < 120 && find ("popupEndGame") == null; t++) {
+				run ("wait 1");
+			}
+			Assert.True (find ("popupEndGame") != null, "level " + level);
+		}
+	}
+
+	[Fact]
 	public void callsWithNoCallerStillWork ()
 	{
 		play (1);

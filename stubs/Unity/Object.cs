@@ -233,7 +233,7 @@ namespace UnityEngine
 
 	public class Coroutine
 	{
-		internal Stack<IEnumerator> routine = new Stack<IEnumerator> ();
+		internal IEnumerator routine;
 		internal MonoBehaviour owner;
 	}
 
@@ -274,8 +274,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine (IEnumerator routine)
 		{
-			Coroutine co = new Coroutine { owner = this };
-			co.routine.Push (routine);
+			Coroutine co = new Coroutine { owner = this, routine = routine };
 			SceneManager.coroutines.Add (co);
 			return co;
 		}
@@ -297,10 +296,6 @@ namespace UnityEngine
 		public Vector3 position {
 			get { return parentT == null ? localPosition : parentT.position + localPosition; }
 			set { localPosition = parentT == null ? value : value - parentT.position; }
-		}
-
-		public int childCount {
-			get { return children.Count; }
 		}
 
 		// Keeps the world position, as Unity's SetParent does by default.

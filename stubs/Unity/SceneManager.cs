@@ -1,7 +1,6 @@
 // Stand-in for the Unity player's loop, for the host: the scene's objects, frames (Start, Update,
 // Invoke, coroutines, tweens, destroys), scene loads and quit.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
@@ -99,24 +98,15 @@ namespace UnityEngine.SceneManagement
 			Input.buttonUp = false;
 		}
 
+		// Steps a coroutine a frame at a time; a WWW it yields is waited for until done.
 		static void step (Coroutine co)
 		{
-			if (co.owner.gameObject.destroyed) {
-				coroutines.Remove (co);
-				return;
-			}
-			IEnumerator routine = co.routine.Peek ();
-			WWW www = routine.Current as WWW;
+			WWW www = co.routine.Current as WWW;
 			if (www != null && !www.isDone) {
 				return;
 			}
-			if (!routine.MoveNext ()) {
-				co.routine.Pop ();
-				if (co.routine.Count == 0) {
-					coroutines.Remove (co);
-				}
-			} else if (routine.Current is IEnumerator) {
-				co.routine.Push ((IEnumerator)routine.Current);
+			if (co.owner.gameObject.destroyed || !co.routine.MoveNext ()) {
+				coroutines.Remove (co);
 			}
 		}
 

@@ -52,13 +52,6 @@ public class GameServer {
 		thread.Start ();
 	}
 
-	public void stop () {
-		if (listener != null) {
-			listener.Close ();
-			listener = null;
-		}
-	}
-
 	void loop () {
 		while (listener != null && listener.IsListening) {
 			HttpListenerContext ctx;

@@ -58,13 +58,14 @@ namespace UnityEngine.SceneManagement
 		public static void frame (float deltaTime)
 		{
 			Time.time += deltaTime;
-			foreach (MonoBehaviour mb in behaviours ()) {
+			List<MonoBehaviour> list = behaviours ();
+			foreach (MonoBehaviour mb in list) {
 				if (!mb.started && mb.awoken && live (mb)) {
 					mb.started = true;
 					mb.call ("Start");
 				}
 			}
-			foreach (MonoBehaviour mb in behaviours ()) {
+			foreach (MonoBehaviour mb in list) {
 				if (mb.started && live (mb)) {
 					mb.call ("Update");
 				}

@@ -1080,6 +1080,11 @@ public class PlayGameSreen : MonoBehaviour {
 	}
 	public void showScreenInAppPurchase()
 	{
+		InAppPurchase.showPurchase("coins", (int coins) => {
+			GlobalVar.SharedInstance.user.setGolds(GlobalVar.SharedInstance.user.getGolds()+coins);
+			GlobalVar.SharedInstance.user.saveInfoToCache();
+			showCoins();
+		});
 	}
 	public void showHintGame()
 	{

@@ -126,6 +126,26 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void buyingCoinsIsUnpaidUnlessTheStorePays ()
+	{
+		play (2);
+		GlobalVar.SharedInstance.user.setGolds (5);
+		GlobalVar.SharedInstance.user.saveInfoToCache ();
+		run ("click btnHint", "click popupAlertNotHint/btnYes", "wait 0.5", "click arrow_2_3", "wait 0.5");
+		Assert.Contains ("InAppPurchase: the store shows its purchase screen for coins; 0 bought (unpaid)", log.ToString ());
+		Assert.Equal (new Vector2 (2, 2), cell ("arrow_2_3"));
+		Assert.Equal (5, PlayerPrefs.GetInt ("golds"));
+		InAppPurchase.answer = product => 50;
+		try {
+			run ("click btnHint", "click popupAlertNotHint/btnYes", "wait 0.5");
+		} finally {
+			InAppPurchase.answer = product => 0;
+		}
+		Assert.Equal (55, PlayerPrefs.GetInt ("golds"));
+		Assert.Equal ("55", get<Text> ("txtGolds").text);
+	}
+
+	[Fact]
 	public void quitAsksThenGoesToLevelsOrResumes ()
 	{
 		play (1);

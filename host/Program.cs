@@ -105,6 +105,9 @@ public static class Program
 		if (go.transform.localScale.x != 1) {
 			screen.Append (" scale " + Math.Round (go.transform.localScale.x, 2));
 		}
+		if (go.transform.rotation.eulerAngles.z != 0) {
+			screen.Append (" rotation " + go.transform.rotation.eulerAngles.z);
+		}
 		foreach (Component c in go.GetComponents<Component> ()) {
 			if (c is Text) {
 				screen.Append (" text \"" + ((Text)c).text + "\"");

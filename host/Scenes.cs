@@ -24,12 +24,14 @@ public static class Scenes
 		if (name == "Main") {
 			buildMain ();
 		} else if (name == "SelectPackage") {
-			PackageContainerPage page = script<PackageContainerPage> (obj ("container", null), p => p.item = prefab<ItemPackage> ("itemPackage"));
-			script<SelectPackageScreen> (obj ("SelectPackageScreen", null), s => s.container = page.gameObject);
+			Transform canvas = canvasScaler ();
+			PackageContainerPage page = script<PackageContainerPage> (obj ("container", canvas), p => p.item = prefab<ItemPackage> ("itemPackage"));
+			script<SelectPackageScreen> (obj ("SelectPackageScreen", canvas), s => s.container = page.gameObject);
 		} else if (name == "SelectLevel") {
-			LevelPageControl dots = script<LevelPageControl> (obj ("pageControl", null), p => p.btnDot = SceneManager.prefab (image ("btnDot", null)));
-			LevelContainerPage page = script<LevelContainerPage> (obj ("container", null), p => p.item = prefab<ItemLevel> ("itemLevel"));
-			script<SelectLevelScreen> (obj ("SelectLevelScreen", null), s => {
+			Transform canvas = canvasScaler ();
+			LevelPageControl dots = script<LevelPageControl> (obj ("pageControl", canvas), p => p.btnDot = SceneManager.prefab (image ("btnDot", null)));
+			LevelContainerPage page = script<LevelContainerPage> (obj ("container", canvas), p => p.item = prefab<ItemLevel> ("itemLevel"));
+			script<SelectLevelScreen> (obj ("SelectLevelScreen", canvas), s => {
 				s.pageControl = dots;
 				s.container = page.gameObject;
 			});
@@ -94,6 +96,7 @@ public static class Scenes
 				string name = field.Name;
 				if (name.StartsWith ("Arrows") || name.StartsWith ("Destination") || name.StartsWith ("Combo") || name == "Border") {
 					GameObject piece = SceneManager.prefab (image (name, null));
+					piece.GetComponent<Image> ().sprite = new Sprite { name = name };
 					if (name.StartsWith ("Arrows")) {
 						image ("arrow", obj ("bg", piece.transform).transform);
 					}
@@ -109,6 +112,14 @@ public static class Scenes
 			s.avatar = obj ("avatar", s.transform);
 			s.avatar.AddComponent<RawImage> ();
 		});
+	}
+
+	// A canvas laid out 640 wide, scaled to the screen's width as Unity's canvas scaler does.
+	static Transform canvasScaler ()
+	{
+		Transform canvas = obj ("Canvas", null).transform;
+		canvas.localScale = new Vector3 (Screen.width / 640f, Screen.width / 640f, 1);
+		return canvas;
 	}
 
 	public static GameObject obj (string name, Transform parent)

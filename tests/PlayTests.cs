@@ -26,6 +26,7 @@ public class PlayTests : GameTest
 		Assert.NotNull (find ("destination_aa"));
 		Assert.NotNull (find ("destination_bb"));
 		Assert.NotNull (find ("border_6_6"));
+		Assert.Contains ("arrow_4_4 (644, 1014) rotation 270 sprite Arrows2 button", run ("show"));
 		run ("drag -300 0", "wait 0.5");
 		Assert.Equal (new Vector2 (2, 2), cell ("arrow_2_3"));
 		Assert.Equal (new Vector2 (4, 4), cell ("arrow_4_4"));
@@ -199,6 +200,7 @@ public class PlayTests : GameTest
 		Database.SharedInstance.resetAllData ();
 		Assert.Equal (0, Database.SharedInstance.getLevel (1).star);
 		Assert.Equal (0, Database.SharedInstance.getPackage (1).starCurrent);
+		Assert.Equal ("help/help_0001", Database.SharedInstance.loadImageHelper ("help", 1).name);
 		Assert.Null (Database.SharedInstance.loadImageHelper ("help", 7));
 	}
 }

@@ -31,6 +31,7 @@ public class ScreensTests : GameTest
 		Assert.Null (get<Button> ("it_1"));
 		run ("drag -400 0", "wait 1");
 		Assert.Equal (-1080, find ("container").transform.position.x, 1);
+		Assert.Equal (0, find ("it_1").transform.position.x, 1);
 		run ("drag -400 0", "wait 1", "drag 400 0", "wait 1");
 		Assert.Equal (-1080, find ("container").transform.position.x, 1);
 		run ("click it_0", "wait 1");
@@ -58,6 +59,7 @@ public class ScreensTests : GameTest
 		run ("drag -400 0", "wait 1.5");
 		Assert.Equal ("dotActive", get<Image> ("dot_1").sprite.name);
 		Assert.Equal (-1080, find ("container").transform.position.x, 1);
+		Assert.InRange (find ("it_12").transform.position.x, 0, Screen.width);
 		run ("click it_1", "wait 1");
 		Assert.Equal ("LEVEL 14", get<Text> ("lbLevel").text);
 	}

@@ -293,9 +293,18 @@ namespace UnityEngine
 			set { SetParent (value); }
 		}
 
+		// World position and scale: the parents' scales apply to the local position.
 		public Vector3 position {
-			get { return parentT == null ? localPosition : parentT.position + localPosition; }
-			set { localPosition = parentT == null ? value : value - parentT.position; }
+			get { return parentT == null ? localPosition : parentT.position + Vector3.Scale (parentT.lossyScale, localPosition); }
+			set {
+				Vector3 scale = parentT == null ? new Vector3 (1, 1, 1) : parentT.lossyScale;
+				Vector3 local = parentT == null ? value : value - parentT.position;
+				localPosition = new Vector3 (local.x / scale.x, local.y / scale.y, local.z / scale.z);
+			}
+		}
+
+		public Vector3 lossyScale {
+			get { return parentT == null ? localScale : Vector3.Scale (parentT.lossyScale, localScale); }
 		}
 
 		// Keeps the world position, as Unity's SetParent does by default.
@@ -337,7 +346,7 @@ namespace UnityEngine
 
 		public void Translate (float x, float y, float z)
 		{
-			localPosition = localPosition + new Vector3 (x, y, z);
+			position = position + new Vector3 (x, y, z);
 		}
 
 		public IEnumerator GetEnumerator ()

@@ -297,9 +297,11 @@ namespace UnityEngine
 		public Vector3 position {
 			get { return parentT == null ? localPosition : parentT.position + Vector3.Scale (parentT.lossyScale, localPosition); }
 			set {
-				Vector3 scale = parentT == null ? new Vector3 (1, 1, 1) : parentT.lossyScale;
-				Vector3 local = parentT == null ? value : value - parentT.position;
-				localPosition = new Vector3 (local.x / scale.x, local.y / scale.y, local.z / scale.z);
+				localPosition = value;
+				if (parentT != null) {
+					Vector3 local = value - parentT.position, scale = parentT.lossyScale;
+					localPosition = new Vector3 (local.x / scale.x, local.y / scale.y, local.z / scale.z);
+				}
 			}
 		}
 

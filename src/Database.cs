@@ -313,6 +313,7 @@ public class Database
 				result.Add(r);
 			}
 		}
+		theReader.Close();
 
 		Debug.Log(result);
 		Debug.Log("Level==================");
@@ -374,6 +375,7 @@ public class Database
 				}
 			}
 		}
+		theReader.Close();
 
 		Debug.Log(hintsAdd);
 		Debug.Log("Hint==================");

@@ -38,6 +38,7 @@ public class FacebookBox : MonoBehaviour {
 	//Get user info
 	private static Dictionary<string, object> profile = null;
 	private string meQueryString = "/me?fields=id,name,email";
+	private int countQueryFailed = 0;
 
 	private void InitCallback()
 	{
@@ -75,6 +76,7 @@ public class FacebookBox : MonoBehaviour {
 		if (FB.IsLoggedIn) {
 			FB.LogOut ();
 		}
+		GlobalVar.SharedInstance.clearUser();
 		onCheckStatusLogin ();
 	}
 	#endregion
@@ -118,6 +120,7 @@ public class FacebookBox : MonoBehaviour {
 				Debug.Log(perm);
 			}
 			Debug.Log("result access token received");
+			countQueryFailed = 0;
 			FB.API(meQueryString, HttpMethod.GET, APICallback);
 		} else {
 			Debug.Log("User cancelled login");
@@ -128,9 +131,11 @@ public class FacebookBox : MonoBehaviour {
 		Util.Log("APICallback");
 		if(result.Error != null) {
 			Util.LogError("APICallback " + result.Error);
-			// A failed profile query is sent again at once with the same fields, so the cache is
-			// only written after a successful reply.
-			FB.API(meQueryString, HttpMethod.GET, APICallback);
+			// A failed profile query is sent again with the same fields, at most three times a
+			// login, so the cache is only written after a successful reply.
+			if (countQueryFailed++ < 3) {
+				FB.API(meQueryString, HttpMethod.GET, APICallback);
+			}
 			return;
 		}
 
@@ -176,7 +181,8 @@ public class FacebookBox : MonoBehaviour {
 		Util.Log(url);
 		WWW www = new WWW(url);
 		yield return www;
-		callback(www.texture);
+		callback(www.error == null ? www.texture : null);
+		www.Dispose();
 	}
 	#endregion
 

@@ -111,8 +111,8 @@ public class GameItem {
 	public List<List<GameItem>> nextMove(List<List<GameItem>> map, List<List<GameItem>> mapCombo, string direc, float dl = 0) {
 		delayMove = dl;
 
-		int newRow = 0;
-		int newCol = 0;
+		int newRow = row;
+		int newCol = col;
 		int currentRow = col;
 		int currentCol = row;
 		if (direc == "a") {
@@ -135,6 +135,10 @@ public class GameItem {
 				newRow = row + 1;
 				newCol = col;
 			}
+		}
+		if (newRow == row && newCol == col) {
+			delayMove = 0;
+			return map;
 		}
 
 		GameItem combo = mapCombo [newRow] [newCol];
@@ -289,7 +293,9 @@ public class GameItem {
 					it = map [i + 1] [j];
 
 					if (it != null) {
-						map = it.nextMove (map, mapCombo, "d", 0.3f);
+						if (it.type == "arrow") {
+							map = it.nextMove (map, mapCombo, "d", 0.3f);
+						}
 						checkAgain = GlobalVar.SharedInstance.CompareTwoLists(map, backupMap);
 					}
 
@@ -313,11 +319,13 @@ public class GameItem {
 				bool checkAgain = false;
 
 
-				if (i - 1 > 0) {
+				if (i - 1 >= 0) {
 					it = map [i - 1] [j];
 
 					if (it != null) {
-						map = it.nextMove (map, mapCombo, "b", 0.3f);
+						if (it.type == "arrow") {
+							map = it.nextMove (map, mapCombo, "b", 0.3f);
+						}
 						checkAgain = GlobalVar.SharedInstance.CompareTwoLists(map, backupMap);
 					}
 
@@ -345,7 +353,9 @@ public class GameItem {
 					it = map [i] [j - 1];
 
 					if (it != null) {
-						map = it.nextMove (map, mapCombo, "a", 0.3f);
+						if (it.type == "arrow") {
+							map = it.nextMove (map, mapCombo, "a", 0.3f);
+						}
 						checkAgain = GlobalVar.SharedInstance.CompareTwoLists(map, backupMap);
 					}
 
@@ -369,25 +379,27 @@ public class GameItem {
 				bool checkAgain = false;
 
 
-				if (i - 1 > 0) {
-					it = map [i - 1] [j];
+				if (j + 1 < 7) {
+					it = map [i] [j + 1];
 
 					if (it != null) {
-						map = it.nextMove (map, mapCombo, "b", 0.3f);
+						if (it.type == "arrow") {
+							map = it.nextMove (map, mapCombo, "c", 0.3f);
+						}
 						checkAgain = GlobalVar.SharedInstance.CompareTwoLists(map, backupMap);
 					}
 					if (!checkAgain) {
-						i = i - 1;
+						j = j + 1;
 						map [i] [j] = this;
 						map [this.row] [this.col] = null;
 
 						this.row = i;
 						this.col = j;
 
-						this.PositionEnd = new Vector3 (this.col * 109f + 49.5f, -(i + 1) * 109f - 49.5f, 0);
+						this.PositionEnd = new Vector3 ((this.col - 1) * 109f + 49.5f, - i * 109f - 49.5f, 0);
 						setPositionObj (PositionEnd);
 
-						this.PositionEnd = new Vector3 (this.col * 109f + 49.5f, -(i) * 109f - 49.5f, 0);
+						this.PositionEnd = new Vector3 (this.col * 109f + 49.5f, - i * 109f - 49.5f, 0);
 						setPositionObj (PositionEnd, 0.3f);
 					}
 				}
@@ -530,7 +542,9 @@ public class GameItem {
 						// check if new position can move forward
 						if (it1 != null) {
 							Debug.Log ("A1: " + this.direction + " " + this.arrowType);
-							map = it1.nextMove (map, mapCombo, directionCoboOut, 0.4f);
+							if (it1.type == "arrow") {
+								map = it1.nextMove (map, mapCombo, directionCoboOut, 0.4f);
+							}
 							Debug.Log ("A2: " + this.direction + " " + this.arrowType);
 							checkAgain = GlobalVar.SharedInstance.CompareTwoLists (map, backupMap);
 						}
@@ -695,11 +709,11 @@ public class GameItem {
 		} else if (tmp == -90) {
 			PositionEndNew = new Vector3 (0, -99, 0);
 		} else if (tmp == 180) {
-			PositionEndNew = new Vector3 (-99, 0, 0);
+			PositionEndNew = new Vector3 (99, 0, 0);
 		} else if (tmp == -180) {
 			PositionEndNew = new Vector3 (99, 0, 0);
 		} else if (tmp == 270) {
-			PositionEndNew = new Vector3 (-99, 0, 0);
+			PositionEndNew = new Vector3 (0, -99, 0);
 		} else if (tmp == -270) {
 			PositionEndNew = new Vector3 (0, 99, 0);
 		} 

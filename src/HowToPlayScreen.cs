@@ -142,7 +142,7 @@ public class HowToPlayScreen : MonoBehaviour {
 			this.setPageControl(temPageCurrent);
 		}
 		PositionContainerEnd = new Vector3(posX, container.transform.position.y, container.transform.position.z);
-		container.transform.DOMove (PositionContainerEnd, timeToEnd).SetEase (Ease.OutBack);
+		tweenContainer = container.transform.DOMove (PositionContainerEnd, timeToEnd).SetEase (Ease.OutBack);
 
 	}
 

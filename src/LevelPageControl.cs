@@ -28,6 +28,7 @@ public class LevelPageControl : MonoBehaviour
 
     public void createContent(int c){
         this.removeAllContent();
+        this.listDot.Clear();
         for (int i = 0; i < c; i++)
         {
             GameObject itemObject = Instantiate(this.btnDot, transform.position, Quaternion.identity) as GameObject;

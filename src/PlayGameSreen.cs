@@ -319,7 +319,7 @@ public class PlayGameSreen : MonoBehaviour {
 			{
 				Debug.Log("FB.Feed");
 				FB.FeedShare(string.Empty, new Uri("http://4arrows.example/"), "4Arrows mobile game",
-					"It's a totally brand new game for Puzzle and Logic Lovers.", "I just finished level "+(levelCurrent-1)+" with "+star+" star(s)", new Uri("http://4arrows.example/images/slide_show/h2.png"), string.Empty, CallbackShareFB);
+					"It's a totally brand new game for Puzzle and Logic Lovers.", "I just finished level "+levelBackup+" with "+star+" star(s)", new Uri("http://4arrows.example/images/slide_show/h2.png"), string.Empty, CallbackShareFB);
 			}
 			else
 			{
@@ -975,6 +975,7 @@ public class PlayGameSreen : MonoBehaviour {
 	}
 	private void showPopupEndGame(int s, int c, int u)
 	{
+		CancelInvoke("onResumPauseGame");
 		isPauseGame = true;
 		popupEndGame.GetComponent<PopupEndGame>().show(s,c,u);
 	}
@@ -1141,7 +1142,7 @@ public class PlayGameSreen : MonoBehaviour {
 			}
 			listStepHint.RemoveAt(0);
 			item = null;
-			for(i=0;i<map.Count;i++)
+			for(i=0;i<map.Count && item==null;i++)
 			{
 				for(j=0;j<map[i].Count;j++)
 				{

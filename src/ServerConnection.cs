@@ -75,12 +75,15 @@ public class ServerConnection : MonoBehaviour
 		WWW www = new WWW (url, form);
 		yield return www;
 
-		if (www.error == null) {
-			callbackTarget.SendMessage (callbackMethod, www.text);
-		} else {
-			Debug.Log ("WWW Error: " + url + " -- " + www.error);
-			callbackTarget.SendMessage (callbackMethod, string.Empty);
+		try {
+			if (www.error == null) {
+				callbackTarget.SendMessage (callbackMethod, www.text);
+			} else {
+				Debug.Log ("WWW Error: " + url + " -- " + www.error);
+				callbackTarget.SendMessage (callbackMethod, string.Empty);
+			}
+		} finally {
+			www.Dispose ();
 		}
-		www.Dispose ();
 	}
 }

@@ -69,7 +69,10 @@ public class OnlineTests : GameTest
 		Assert.Equal (3, Database.SharedInstance.getLevel (2).star);
 		Assert.Equal ("img_logout", get<Image> ("BtnLogin/Image").sprite.name);
 
+		bool loggedIn = true;
+		Messenger.AddListener<bool> (Constants.EVENT_LOGINFB_STATUS, status => loggedIn = status);
 		run ("click BtnLogin");
+		Assert.False (loggedIn);
 		Assert.Equal ("Guest", GlobalVar.SharedInstance.user.getFullName ());
 		Assert.Equal (100, GlobalVar.SharedInstance.user.getGolds ());
 		Assert.Equal ("", PlayerPrefs.GetString ("fb_id"));

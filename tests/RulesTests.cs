@@ -89,12 +89,13 @@ public class RulesTests : GameTest
 	}
 
 	[Fact]
-	public void moveOffTheBoardReadsCellZeroZero ()
+	public void moveOffTheBoardLeavesTheArrow ()
 	{
 		board ("11|00|00|00|00|00|00", E, "1a|11|11|11|11|11|00", E, E, E, B);
 		GameItem arrow = map [2] [0];
 		move (arrow);
-		assertAt (arrow, 0, 0, "a");
+		assertAt (arrow, 2, 0, "a");
+		Assert.Null (map [0] [0]);
 	}
 
 	[Fact]
@@ -146,7 +147,7 @@ public class RulesTests : GameTest
 	[InlineData ("00|11|1c|t2|11|11|00", 3, 3, "b")]
 	[InlineData ("00|11|1c|t5|11|11|00", 3, 3, "a")]
 	[InlineData ("00|11|1c|t3|11|11|00", 4, 3, "c")]
-	[InlineData ("00|11|1c|t10|11|11|00", 2, 3, "c")]
+	[InlineData ("00|11|1c|t10|11|11|00", 3, 4, "c")]
 	[InlineData ("00|11|1c|t11|11|11|00", 2, 3, "c")]
 	[InlineData ("00|11|11|t4|1a|11|00", 3, 2, "a")]
 	public void comboTurnsOrSlidesTheArrow (string row3, int row, int col, string direction)
@@ -155,6 +156,26 @@ public class RulesTests : GameTest
 		GameItem arrow = map [3].Find (it => it != null && it.type == "arrow");
 		move (arrow);
 		assertAt (arrow, row, col, direction);
+	}
+
+	[Fact]
+	public void pushComboMovesNoWall ()
+	{
+		board (B, E, E, "00|11|1c|t3|11|11|00", "00|11|11|00|11|11|00", E, B);
+		GameItem arrow = map [3] [2];
+		move (arrow);
+		assertAt (arrow, 3, 2, "c");
+		Assert.Equal ("border", map [4] [3].type);
+		Assert.Null (map [5] [3]);
+	}
+
+	[Fact]
+	public void upwardPushReachesRowZero ()
+	{
+		board ("00|00|00|11|00|00|00", "00|11|11|t11|1a|11|00", E, E, E, E, B);
+		GameItem arrow = map [1] [4];
+		move (arrow);
+		assertAt (arrow, 0, 3, "a");
 	}
 
 	// Through the open side the arrow comes out of the other door at once; from the back it comes

@@ -60,6 +60,10 @@ public class ScreensTests : GameTest
 		Assert.Equal ("dotActive", get<Image> ("dot_1").sprite.name);
 		Assert.Equal (-1080, find ("container").transform.position.x, 1);
 		Assert.InRange (find ("it_12").transform.position.x, 0, Screen.width);
+		LevelPageControl pages = get<LevelPageControl> ("pageControl");
+		pages.createContent (2);
+		pages.setActivePage (1);
+		Assert.Equal ("dotActive", get<Image> ("dot_1").sprite.name);
 		run ("click it_1", "wait 1");
 		Assert.Equal ("LEVEL 14", get<Text> ("lbLevel").text);
 	}
@@ -79,6 +83,9 @@ public class ScreensTests : GameTest
 		Assert.Equal ("dot", get<Image> ("btn1").sprite.name);
 		Assert.True (get<Animator> ("content2").enabled);
 		Assert.False (get<Animator> ("content1").enabled);
+		Assert.Equal (-540, find ("container").transform.position.x, 1);
+		run ("drag -400 0", "drag 400 0", "wait 1.5");
+		Assert.Equal ("dotActive", get<Image> ("btn2").sprite.name);
 		Assert.Equal (-540, find ("container").transform.position.x, 1);
 		run ("click BtnSkip", "wait 1");
 		Assert.NotNull (find ("MainScreen"));

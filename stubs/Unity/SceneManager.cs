@@ -111,7 +111,8 @@ namespace UnityEngine.SceneManagement
 			}
 		}
 
-		// Starts after the delay, brings the value to its end over the duration, then completes.
+		// Starts after the delay, brings the value to its end over the duration, then completes; a time
+		// scale of 0 holds it where it is and writes nothing.
 		static void move (Motion m, float deltaTime)
 		{
 			if (m.killed || m.target.gameObject.destroyed) {
@@ -124,7 +125,7 @@ namespace UnityEngine.SceneManagement
 			}
 			float before = m.elapsed;
 			m.elapsed += deltaTime * m.timeScale;
-			if (m.elapsed < m.delay) {
+			if (m.elapsed < m.delay || m.timeScale == 0) {
 				return;
 			}
 			if (before < m.delay || before == 0) {

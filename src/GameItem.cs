@@ -109,6 +109,9 @@ public class GameItem {
 	}
 
 	public List<List<GameItem>> nextMove(List<List<GameItem>> map, List<List<GameItem>> mapCombo, string direc, float dl = 0) {
+		if (type != "arrow") {
+			return map;
+		}
 		delayMove = dl;
 
 		int newRow = row;
@@ -293,9 +296,7 @@ public class GameItem {
 					it = map [i + 1] [j];
 
 					if (it != null) {
-						if (it.type == "arrow") {
-							map = it.nextMove (map, mapCombo, "d", 0.3f);
-						}
+						map = it.nextMove (map, mapCombo, "d", 0.3f);
 						checkAgain = GlobalVar.SharedInstance.CompareTwoLists(map, backupMap);
 					}
 
@@ -323,9 +324,7 @@ public class GameItem {
 					it = map [i - 1] [j];
 
 					if (it != null) {
-						if (it.type == "arrow") {
-							map = it.nextMove (map, mapCombo, "b", 0.3f);
-						}
+						map = it.nextMove (map, mapCombo, "b", 0.3f);
 						checkAgain = GlobalVar.SharedInstance.CompareTwoLists(map, backupMap);
 					}
 
@@ -353,9 +352,7 @@ public class GameItem {
 					it = map [i] [j - 1];
 
 					if (it != null) {
-						if (it.type == "arrow") {
-							map = it.nextMove (map, mapCombo, "a", 0.3f);
-						}
+						map = it.nextMove (map, mapCombo, "a", 0.3f);
 						checkAgain = GlobalVar.SharedInstance.CompareTwoLists(map, backupMap);
 					}
 
@@ -383,9 +380,7 @@ public class GameItem {
 					it = map [i] [j + 1];
 
 					if (it != null) {
-						if (it.type == "arrow") {
-							map = it.nextMove (map, mapCombo, "c", 0.3f);
-						}
+						map = it.nextMove (map, mapCombo, "c", 0.3f);
 						checkAgain = GlobalVar.SharedInstance.CompareTwoLists(map, backupMap);
 					}
 					if (!checkAgain) {
@@ -542,9 +537,7 @@ public class GameItem {
 						// check if new position can move forward
 						if (it1 != null) {
 							Debug.Log ("A1: " + this.direction + " " + this.arrowType);
-							if (it1.type == "arrow") {
-								map = it1.nextMove (map, mapCombo, directionCoboOut, 0.4f);
-							}
+							map = it1.nextMove (map, mapCombo, directionCoboOut, 0.4f);
 							Debug.Log ("A2: " + this.direction + " " + this.arrowType);
 							checkAgain = GlobalVar.SharedInstance.CompareTwoLists (map, backupMap);
 						}

@@ -480,7 +480,7 @@ public class Database
 
         string sqlQuery = "UPDATE np_package SET star_current = " + star_current + ", "
                     + "star_unlock = " + star_unlock + ", "
-                    + "is_unlock = " + is_unlock.ToString() + " WHERE id = " + id;
+                    + "is_unlock = " + is_unlock + " WHERE id = " + id;
         sqlDB.ExecuteNonQuery(sqlQuery);
     }
 
@@ -513,8 +513,7 @@ public class Database
     public Texture2D loadImageHelper(string folder, int i)
     {
         string path = folder + "/" + folder + "_" + this.getNameHelpVideo(i);
-        Texture2D tmp = (Texture2D)Resources.Load(path, typeof(Texture2D)) as Texture2D;
-        return tmp;
+        return Resources.Load(path, typeof(Texture2D)) as Texture2D;
     }
 
     /// <summary>

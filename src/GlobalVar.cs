@@ -86,7 +86,7 @@ public class GlobalVar
                 {
                     return false;
                 }
-                else if (item1 != null && item2 != null && item1.type.ToString() != item2.type.ToString())
+                else if (item1 != null && item2 != null && item1.type != item2.type)
                 {
                     return false;
                 }
@@ -142,7 +142,7 @@ public class GlobalVar
             {
                 GameItem item = mapCombo[i][j];
 
-                if (item != null && (item.comboType.ToString() == "t6" || item.comboType.ToString() == "t7" || item.comboType.ToString() == "t8" || item.comboType.ToString() == "t9"))
+                if (item != null && (item.comboType == "t6" || item.comboType == "t7" || item.comboType == "t8" || item.comboType == "t9"))
                 {
                     if (item != combo)
                     {
@@ -197,7 +197,7 @@ public class GlobalVar
                     }
                     else if (item.type == "combo")
                     {
-                        res += item.comboType.ToString() + " ";
+                        res += item.comboType + " ";
                     }
                     else if (item.type == "border")
                     {

@@ -33,7 +33,7 @@ public class HowToPlayScreen : MonoBehaviour {
 	private int countPage = 5;
 	// Use this for initialization
 	void Start () {
-		GlobalVar.SharedInstance.scaleX = (float)UnityEngine.Screen.width / 640f;
+		GlobalVar.SharedInstance.scaleX = Screen.width / 640f;
 		isActiveTouch = false;
 		init ();
 		addEventButton ();

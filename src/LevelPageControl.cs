@@ -89,7 +89,7 @@ public class LevelPageControl : MonoBehaviour
                 GameObject itemObject = (GameObject)this.listDot[i];
                 var itemTransform = (RectTransform)itemObject.transform;
                 itemTransform.localScale = new Vector3(1f, 1f, 1f);
-                Vector2 position1 = (Vector2)itemObject.transform.position;
+                Vector2 position1 = itemObject.transform.position;
                 position1.x = startPosX + ( (i) * 35);
                 position1.y = startPosY;
                 itemTransform.anchoredPosition = position1;

@@ -34,7 +34,7 @@ public class MainScreen : MonoBehaviour {
 
 		// Ratio to a 640-pixel-wide reference layout, e.g. 1.6875 on a 1080-pixel-wide screen;
 		// MoreGame uses it to scale its web view margin.
-		GlobalVar.SharedInstance.scaleX = (float)UnityEngine.Screen.width / 640f;
+		GlobalVar.SharedInstance.scaleX = Screen.width / 640f;
 		this.init ();
 		this.addEventButton ();
 		getStatusLogin ();

@@ -9,7 +9,7 @@ public class MapUndo {
 		for (int i = 0; i < map.Count; i++) {
 			for (int j = 0; j < map [i].Count; j++) {
 				GameItem item = map [i] [j];
-				if (item != null && item.type.ToString() == "arrow") {
+				if (item != null && item.type == "arrow") {
 					item.addValBackup ();
 				}
 			}

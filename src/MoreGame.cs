@@ -22,7 +22,7 @@ public class MoreGame : MonoBehaviour {
 		}
 
 		webViewObject = (new GameObject("WebViewObject")).AddComponent<WebViewObject>();
-		(webViewObject.gameObject as GameObject).AddComponent<RectTransform>();
+		webViewObject.gameObject.AddComponent<RectTransform>();
 		webViewObject.Init((msg) => 
 		{
 			if (msg == "clicked") {

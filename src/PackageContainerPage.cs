@@ -59,7 +59,7 @@ public class PackageContainerPage : MonoBehaviour
 			ItemPackage itemComponent = tempItem.GetComponent<ItemPackage> ();
 			itemComponent.addData (packages [i], isActive);
 			Debug.Log (packages [i].id + "==" + packages [i].isUnlock);
-			isActive = (packages [i].isUnlock == 1) ? true : false;
+			isActive = packages [i].isUnlock == 1;
 		}
 	}
 	
@@ -87,7 +87,7 @@ public class PackageContainerPage : MonoBehaviour
 			GlobalVar.SharedInstance.packageSelected = db;
 			Debug.Log ("GlobalVar.SharedInstance.packageSelected " + GlobalVar.SharedInstance.packageSelected);
 			
-			Color color = new Color32 ((byte)49, (byte)56, (byte)66, (byte)1);
+			Color color = new Color32 (49, 56, 66, 1);
 			AutoFade.LoadLevel ("SelectLevel", 0.3f, 0.3f, color);
 		}
 	}

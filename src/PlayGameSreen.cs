@@ -104,8 +104,8 @@ public class PlayGameSreen : MonoBehaviour {
 		{
 			Debug.Log(Camera.main.pixelWidth);
 			Debug.Log(Camera.main.pixelHeight);
-			float widthScale = ((float)Camera.main.pixelWidth)/640f;
-			float realHeight = ((float)Camera.main.pixelHeight)*widthScale;
+			float widthScale = Camera.main.pixelWidth/640f;
+			float realHeight = Camera.main.pixelHeight*widthScale;
 			if(realHeight-950>=50)
 			{
 				banner.GetComponent<BannerAdmob>().bannerType = 0;
@@ -336,7 +336,7 @@ public class PlayGameSreen : MonoBehaviour {
 		{
 			GlobalVar.SharedInstance.packageSelected = Database.SharedInstance.getPackage(GlobalVar.SharedInstance.levelSelected.idPackage);
 			data = Database.SharedInstance.loadLevelMap(GlobalVar.SharedInstance.levelSelected.id);
-			this.lbLevel.text = "LEVEL "+GlobalVar.SharedInstance.levelSelected.name.ToString();
+			this.lbLevel.text = "LEVEL "+GlobalVar.SharedInstance.levelSelected.name;
 
 			GlobalVar.SharedInstance.countArrowWin = 0;
 			GenerateItem();
@@ -830,7 +830,7 @@ public class PlayGameSreen : MonoBehaviour {
 			for(int j=0;j<map[i].Count;j++)
 			{
 				GameItem item = map[i][j];
-				if(item!=null && item.type.ToString() == "arrow" && item.direction == direction)
+				if(item!=null && item.type == "arrow" && item.direction == direction)
 				{
 					itemArrows.Add(item);
 				}
@@ -992,7 +992,7 @@ public class PlayGameSreen : MonoBehaviour {
 			for(int j=0;j<map[i].Count;j++)
 			{
 				GameItem item = map[i][j];
-				if(item!=null && item.type.ToString() == "arrow")
+				if(item!=null && item.type == "arrow")
 				{
 					if(item.row ==0 || item.col ==0 || item.row ==7 || item.row == map[i].Count-1 || item.col == map[i].Count-1)
 					{
@@ -1010,7 +1010,7 @@ public class PlayGameSreen : MonoBehaviour {
 			for(int j=0;j<map[i].Count;j++)
 			{
 				GameItem item = map[i][j];
-				if(item!=null && item.type.ToString() == "arrow")
+				if(item!=null && item.type == "arrow")
 				{					
 					item.checkRetoreComboi(mapCombo, map, item.row, item.col);
 					item.resetPosition();
@@ -1115,7 +1115,7 @@ public class PlayGameSreen : MonoBehaviour {
 		float valueStep = 0.7f;
 		if(listStepHint.Count>0)
 		{		
-			direction = listStepHint[0].ToString();
+			direction = listStepHint[0];
 			timeStep = "0.7";
 			//read content
 			if(direction.Length>=2)
@@ -1147,7 +1147,7 @@ public class PlayGameSreen : MonoBehaviour {
 				for(j=0;j<map[i].Count;j++)
 				{
 					temp = map[i][j];
-					if(temp!=null && temp.type.ToString() == "arrow" && temp.arrowType == direction)
+					if(temp!=null && temp.type == "arrow" && temp.arrowType == direction)
 					{
 						if(!temp.checkIsFinished())
 						{

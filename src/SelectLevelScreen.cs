@@ -127,7 +127,7 @@ public class SelectLevelScreen : MonoBehaviour
 	
 	void onBack ()
 	{
-		Color color = new Color32 ((byte)49, (byte)56, (byte)66, (byte)1);
+		Color color = new Color32 (49, 56, 66, 1);
 		AutoFade.LoadLevel ("SelectPackage", 0.2f, 0.2f, color);
 	}
 	

@@ -35,7 +35,7 @@ public class ServerConnection : MonoBehaviour
 		string strTime = cur_time.ToString ();
 
 		string strSend = "email=" + email + "&key=" + key + "&golds=" + golds.ToString () + "&levels=" + Util.Md5Sum (levels) + "&ts=" + strTime + Constants.KEY_CONNECT_APP;
-		string strSign = Util.Md5Sum (strSend).ToString ();
+		string strSign = Util.Md5Sum (strSend);
 
 		Dictionary<string, string> dataParams = new Dictionary<string, string> ();
 		dataParams.Add ("email", email);

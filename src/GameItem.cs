@@ -116,8 +116,8 @@ public class GameItem {
 
 		int newRow = row;
 		int newCol = col;
-		int currentRow = col;
-		int currentCol = row;
+		int currentRow = row;
+		int currentCol = col;
 		if (direc == "a") {
 			if (col - 1 >= 0) {
 				newRow = row;
@@ -235,7 +235,7 @@ public class GameItem {
 
 		}
 		delayMove = 0;
-		checkRetoreComboi (mapCombo, map, currentCol, currentRow);
+		checkRetoreComboi (mapCombo, map, currentRow, currentCol);
 		return map;
 	}
 
@@ -737,10 +737,9 @@ public class GameItem {
 		LeanTween.move (ImgmTrans, PositionEndNew, 0.2f).setOnComplete (() => {
 			Debug.Log("Arrow animation go end, start another one");
 
-			RectTransform ImgmTransNew = (RectTransform)arrowImage.transform;
-			ImgmTransNew.localScale = new Vector3 (1, 1, 1);
+			ImgmTrans.localScale = new Vector3 (1, 1, 1);
 
-			LeanTween.move (ImgmTransNew, PositionEndOLD, 0.001f).setOnComplete (() => {
+			LeanTween.move (ImgmTrans, PositionEndOLD, 0.001f).setOnComplete (() => {
 				this.isAnimating = false;
 			});
 

@@ -109,16 +109,7 @@ public class GlobalVar
 
             for (int j = 0; j < list[i].Count; ++j)
             {
-                GameItem item = list[i][j];
-
-                if (item != null)
-                {
-                    row.Add(item);
-                }
-                else
-                {
-                    row.Add(item);
-                }
+                row.Add(list[i][j]);
             }
 
             result.Add(row);

@@ -127,7 +127,6 @@ public class PlayGameSreen : MonoBehaviour {
 	public void loadInfoUser()
 	{
 		GlobalVar.SharedInstance.getUserCache();
-		string Email = GlobalVar.SharedInstance.user.getEmail();
 		int ID = GlobalVar.SharedInstance.user.getID();
 		string FBID = GlobalVar.SharedInstance.user.getFBID();
 		if(ID==-1)
@@ -762,7 +761,6 @@ public class PlayGameSreen : MonoBehaviour {
 		if(!isWinGame && GlobalVar.SharedInstance.countArrowWin == countDistination)
 		{
 			Debug.Log("WIN");
-			star = 0;
 			star = GlobalVar.SharedInstance.getStarFromTimer(timeRemaining, GlobalVar.SharedInstance.levelSelected.idPackage);
 			
 			if(isUseHint)
@@ -1067,8 +1065,7 @@ public class PlayGameSreen : MonoBehaviour {
 		int hour = Mathf.FloorToInt(timeRemaining/3600);
 		int remain1 = timeRemaining - (hour*60*60);
 		int min = Mathf.FloorToInt(remain1/60);
-		int remain2 = timeRemaining - (hour*60*60) - (min*60);
-		int second = remain2;
+		int second = timeRemaining - (hour*60*60) - (min*60);
 		lbTimeH.text = d2(hour);
 		lbTimeM.text = d2(min);
 		lbTimeS.text = d2(second);

@@ -25,9 +25,8 @@ public class PopupAlertInfoHint : MonoBehaviour
 	}
 	public void show()
 	{
-		int g = GlobalVar.SharedInstance.user.getGolds ();
-		string str = "You have " + g + " coins, Do you want to use 10 coins for HINT?";
-		txt.text = str;
+		int golds = GlobalVar.SharedInstance.user.getGolds ();
+		txt.text = "You have " + golds + " coins, Do you want to use 10 coins for HINT?";
 		this.gameObject.SetActive (true);
 		content.gameObject.GetComponent<RectTransform>().transform.localScale = new Vector3(0, 0, 0);
 		LeanTween.scale(content.gameObject.GetComponent<RectTransform>(), new Vector3(1, 1, 1), 0.5f).setEase(LeanTweenType.easeOutBack);

@@ -124,8 +124,7 @@ public class PopupEndGame : MonoBehaviour
 				hide ();
 
 				//save log button
-				string tagObjAction = "btn_next";
-				Database.SharedInstance.updateLog(tagObjAction);
+				Database.SharedInstance.updateLog("btn_next");
 
 				mainGame.GetComponent<PlayGameSreen> ().newGame ();
 			} else if (isUnlock == 2) {//het game demo

@@ -27,9 +27,8 @@ public class PopupRemindLogin : MonoBehaviour
 	}
 	public void show()
 	{
-		int g = GlobalVar.SharedInstance.user.getGolds ();
-		string str = "You have completed level and " + g + " coins, you may want to login to save it?";
-		txt.text = str;
+		int golds = GlobalVar.SharedInstance.user.getGolds ();
+		txt.text = "You have completed level and " + golds + " coins, you may want to login to save it?";
 		this.gameObject.SetActive (true);
 		content.gameObject.GetComponent<RectTransform>().transform.localScale = new Vector3(0, 0, 0);
 		LeanTween.scale(content.gameObject.GetComponent<RectTransform>(), new Vector3(1, 1, 1), 0.5f).setEase(LeanTweenType.easeOutBack);

@@ -50,19 +50,12 @@ public class UserInfo
     {
         if (PlayerPrefs.HasKey("id"))
         {
-            int i_id = PlayerPrefs.GetInt("id");
-            string s_fb_id = PlayerPrefs.GetString("fb_id");
-            string s_full_name = PlayerPrefs.GetString("name");
-            string s_email = PlayerPrefs.GetString("email");
-            int i_golds = PlayerPrefs.GetInt("golds");
-            string s_key = PlayerPrefs.GetString("key");
-
-            this.id = i_id;
-            this.fb_id = s_fb_id;
-            this.full_name = s_full_name;
-            this.golds = i_golds;
-            this.email = s_email;
-            this.key = s_key;
+            this.id = PlayerPrefs.GetInt("id");
+            this.fb_id = PlayerPrefs.GetString("fb_id");
+            this.full_name = PlayerPrefs.GetString("name");
+            this.golds = PlayerPrefs.GetInt("golds");
+            this.email = PlayerPrefs.GetString("email");
+            this.key = PlayerPrefs.GetString("key");
         }
     }
 

@@ -103,15 +103,15 @@ public class Database
     }
 
     /// <summary>
-    /// Returns the level with id l, or null when no row matches; if several rows matched, the last
+    /// Returns the level with id levelID, or null when no row matches; if several rows matched, the last
     /// one would win.
     /// </summary>
-    public DBItemLevel getLevel(int l)
+    public DBItemLevel getLevel(int levelID)
     {
         DBItemLevel level = null;
         SqliteDatabase sqlDB = new SqliteDatabase(this.filePathDatabase);
 
-        String sqlQuery = "SELECT id, name, star, is_play, package_id FROM np_level WHERE id = " + l.ToString();
+        String sqlQuery = "SELECT id, name, star, is_play, package_id FROM np_level WHERE id = " + levelID.ToString();
         DataTable dataTable = sqlDB.ExecuteQuery(sqlQuery);
 
         if (dataTable != null && dataTable.Columns.Count > 0)
@@ -249,13 +249,13 @@ public class Database
     }
 
 	/// <summary>
-	/// Reads file level_l and returns one list per non-empty line, holding that line's cells split
+	/// Reads file level_<levelID> and returns one list per non-empty line, holding that line's cells split
 	/// on '|'. A line "a|b|c" becomes ["a","b","c"]. Cells stay as untrimmed strings.
 	/// </summary>
-	public List<List<string>> loadLevelMap(int l) {
+	public List<List<string>> loadLevelMap(int levelID) {
 		List<List<string>> result = new List<List<string>>();
 
-		string fileName = "level_" + l.ToString();
+		string fileName = "level_" + levelID.ToString();
 
 		//Iphone
 		string filepath = "";
@@ -322,13 +322,13 @@ public class Database
 	}
 
 	/// <summary>
-	/// Chooses the path the same way as loadLevelMap, but for hint_l. Returns every space-separated
+	/// Chooses the path the same way as loadLevelMap, but for hint_<levelID>. Returns every space-separated
 	/// token of every non-empty line in one flat list: lines "1 2" and "3" give ["1","2","3"]. Two
 	/// spaces in a row give an empty token, because Split keeps empty entries.
 	/// </summary>
-	public List<string> loadHintLevel(int l) {
+	public List<string> loadHintLevel(int levelID) {
 		List<string> hintsAdd = new List<string>();
-		string fileName = "hint_" + l.ToString();
+		string fileName = "hint_" + levelID.ToString();
 
 		//Iphone
 		string filepath = "";
@@ -539,9 +539,9 @@ public class Database
     /// <summary>
     /// Keeps the latest log line in row 1 of np_log, where getLog reads it.
     /// </summary>
-    public void updateLog(string l) {
+    public void updateLog(string log) {
         SqliteDatabase sqlDB = new SqliteDatabase(this.filePathDatabase);
-        sqlDB.ExecuteNonQuery("UPDATE np_log SET log = @p0 WHERE id = 1", l);
+        sqlDB.ExecuteNonQuery("UPDATE np_log SET log = @p0 WHERE id = 1", log);
     }
 
     /// <summary>

@@ -63,7 +63,7 @@ public class GameItem {
 		return this.isFinished;
 	}
 
-	public List<List<GameItem>> nextMove1(List<List<GameItem>> map, List<List<GameItem>> mapCombo, string direc) {
+	public List<List<GameItem>> turnClockwise(List<List<GameItem>> map, List<List<GameItem>> mapCombo, string direc) {
 		if (this.direction == "a") {
 			this.direction = "b";
 		}
@@ -235,7 +235,7 @@ public class GameItem {
 
 		}
 		delayMove = 0;
-		checkRetoreComboi (mapCombo, map, currentRow, currentCol);
+		checkRestoreComboi (mapCombo, map, currentRow, currentCol);
 		return map;
 	}
 
@@ -420,7 +420,7 @@ public class GameItem {
 				int rotation = GlobalVar.SharedInstance.getRotation (this.direction);
 				rotationObj (rotation);
 			} else if (combo.comboType == "t6" || combo.comboType == "t7" || combo.comboType == "t8" || combo.comboType == "t9") {
-				string directionCoboOut = direc;
+				string directionComboOut = direc;
 				bool checkDirect = false;
 				string typeInOut = "bang";
 
@@ -460,71 +460,71 @@ public class GameItem {
 				}
 
 				if (checkDirect) {
-					//get cobo reversal
-					GameItem otherCobo = GlobalVar.SharedInstance.getComboReversal (combo, mapCombo);
+					//get combo reversal
+					GameItem otherCombo = GlobalVar.SharedInstance.getComboReversal (combo, mapCombo);
 					string directionNext = direc;
 
-					if (otherCobo != null) {
-						if (otherCobo.comboType == "t6") {
+					if (otherCombo != null) {
+						if (otherCombo.comboType == "t6") {
 							if (typeInOut == "bang") {									
-								directionCoboOut = "a";
-								j = otherCobo.col;
-								i = otherCobo.row;
+								directionComboOut = "a";
+								j = otherCombo.col;
+								i = otherCombo.row;
 								if (direc == this.direction) {
 									directionNext = "a";
 								}
 							} else if (typeInOut == "mui_ten") {									
-								directionCoboOut = "c";
-								j = otherCobo.col + 1;
-								i = otherCobo.row;
+								directionComboOut = "c";
+								j = otherCombo.col + 1;
+								i = otherCombo.row;
 								if (direc == this.direction) {
 									directionNext = "c";
 								}
 							}
-						} else if (otherCobo.comboType == "t7") {
+						} else if (otherCombo.comboType == "t7") {
 							if (typeInOut == "bang") {									
-								directionCoboOut = "b";
-								j = otherCobo.col;
-								i = otherCobo.row;
+								directionComboOut = "b";
+								j = otherCombo.col;
+								i = otherCombo.row;
 								if (direc == this.direction) {
 									directionNext = "b";
 								}
 							} else if (typeInOut == "mui_ten") {									
-								directionCoboOut = "d";
-								j = otherCobo.col;
-								i = otherCobo.row + 1;
+								directionComboOut = "d";
+								j = otherCombo.col;
+								i = otherCombo.row + 1;
 								if (direc == this.direction) {
 									directionNext = "d";
 								}
 							}
-						} else if (otherCobo.comboType == "t8") {
+						} else if (otherCombo.comboType == "t8") {
 							if (typeInOut == "bang") {									
-								directionCoboOut = "c";
-								j = otherCobo.col;
-								i = otherCobo.row;
+								directionComboOut = "c";
+								j = otherCombo.col;
+								i = otherCombo.row;
 								if (direc == this.direction) {
 									directionNext = "c";
 								}
 							} else if (typeInOut == "mui_ten") {									
-								directionCoboOut = "a";
-								j = otherCobo.col - 1;
-								i = otherCobo.row;
+								directionComboOut = "a";
+								j = otherCombo.col - 1;
+								i = otherCombo.row;
 								if (direc == this.direction) {
 									directionNext = "a";
 								}
 							}
-						} else if (otherCobo.comboType == "t9") {
+						} else if (otherCombo.comboType == "t9") {
 							if (typeInOut == "bang") {									
-								directionCoboOut = "d";
-								j = otherCobo.col;
-								i = otherCobo.row;
+								directionComboOut = "d";
+								j = otherCombo.col;
+								i = otherCombo.row;
 								if (direc == this.direction) {
 									directionNext = "d";
 								}
 							} else if (typeInOut == "mui_ten") {									
-								directionCoboOut = "b";
-								j = otherCobo.col;
-								i = otherCobo.row - 1;
+								directionComboOut = "b";
+								j = otherCombo.col;
+								i = otherCombo.row - 1;
 								if (direc == this.direction) {
 									directionNext = "b";
 								}
@@ -537,7 +537,7 @@ public class GameItem {
 						// check if new position can move forward
 						if (it1 != null) {
 							Debug.Log ("A1: " + this.direction + " " + this.arrowType);
-							map = it1.nextMove (map, mapCombo, directionCoboOut, 0.4f);
+							map = it1.nextMove (map, mapCombo, directionComboOut, 0.4f);
 							Debug.Log ("A2: " + this.direction + " " + this.arrowType);
 							checkAgain = GlobalVar.SharedInstance.CompareTwoLists (map, backupMap);
 						}
@@ -546,8 +546,8 @@ public class GameItem {
 							if (direc == this.direction) {
 								directionArrowNext = directionNext;
 							}
-							Debug.Log ("B1: direc:" + direc + " directionCoboOut:" + directionCoboOut + " direction:" + this.direction + " directionBK:" + directionNext);
-							this.arrowAnimationGo (this.objectItem, direc, directionCoboOut, directionArrowNext);
+							Debug.Log ("B1: direc:" + direc + " directionComboOut:" + directionComboOut + " direction:" + this.direction + " directionBK:" + directionNext);
+							this.arrowAnimationGo (this.objectItem, direc, directionComboOut, directionArrowNext);
 							if (direc == this.direction) {
 								this.direction = directionNext;
 							}
@@ -605,15 +605,15 @@ public class GameItem {
 				int rotation = GlobalVar.SharedInstance.getRotation (this.direction);
 				rotationObj (rotation);
 
-				List<GameItem> arrInew = findCombo (mapCombo, "i2", combo.groupID);
+				List<GameItem> arrI2 = findCombo (mapCombo, "i2", combo.groupID);
 				List<GameItem> arrI1 = findCombo (mapCombo, "i1", combo.groupID);
-				if (arrInew.Count == 1) {
+				if (arrI2.Count == 1) {
 					int countI1Ava = getCountComboi1Available (arrI1, map);
 					if (arrI1.Count - countI1Ava == 0) {
-						arrInew [0].setActive (false, 0);
+						arrI2 [0].setActive (false, 0);
 					} else {
 						float scale = (arrI1.Count - countI1Ava) * 1.0f / arrI1.Count;
-						arrInew [0].setActive (true, scale);
+						arrI2 [0].setActive (true, scale);
 					}
 				}
 
@@ -663,18 +663,18 @@ public class GameItem {
 		return result;
 	}
 
-	public void checkRetoreComboi(List<List<GameItem>> mapCombo, List<List<GameItem>> map, int r, int c) {
+	public void checkRestoreComboi(List<List<GameItem>> mapCombo, List<List<GameItem>> map, int r, int c) {
 		GameItem cb = mapCombo [r] [c];
 		if (cb != null && cb.type == "combo" && cb.comboType == "i1") {
-			List<GameItem> arrInew = findCombo (mapCombo, "i2", cb.groupID);
+			List<GameItem> arrI2 = findCombo (mapCombo, "i2", cb.groupID);
 			List<GameItem> arrI1 = findCombo (mapCombo, "i1", cb.groupID);
-			if (arrInew.Count == 1) {
+			if (arrI2.Count == 1) {
 				int countI1Ava = getCountComboi1Available (arrI1, map);
 				if (arrI1.Count - countI1Ava == 0) {
-					arrInew [0].setActive(false, 0);
+					arrI2 [0].setActive(false, 0);
 				} else {
 					float scale = (arrI1.Count - countI1Ava) * 1.0f / arrI1.Count;
-					arrInew [0].setActive(true, scale);
+					arrI2 [0].setActive(true, scale);
 				}
 			}
 		}
@@ -682,64 +682,64 @@ public class GameItem {
 
 	void arrowAnimationGo(GameObject obj, string directionNext, string directionEnd, string directionArrowNext) {
 		int rotationOld = 0, rotationNew = 0, rotationNext = 0, rotationEnd = 0;
-		int tmp = 0, tmp_end = 0;
+		int angleEnter = 0, angleExit = 0;
 		rotationOld = GlobalVar.SharedInstance.getRotation (this.direction);
 		rotationNew = GlobalVar.SharedInstance.getRotation (directionNext);
 		rotationNext = GlobalVar.SharedInstance.getRotation (directionArrowNext);
 		rotationEnd = GlobalVar.SharedInstance.getRotation (directionEnd);
-		tmp = rotationOld - rotationNew;
-		tmp_end = rotationNext - rotationEnd;
-		Debug.Log ("arrowAnimationGo: " + this.direction + " : " + directionNext + " directionEnd: " + directionEnd + " tmp: " + tmp + " tmp_end: " + tmp_end);
+		angleEnter = rotationOld - rotationNew;
+		angleExit = rotationNext - rotationEnd;
+		Debug.Log ("arrowAnimationGo: " + this.direction + " : " + directionNext + " directionEnd: " + directionEnd + " angleEnter: " + angleEnter + " angleExit: " + angleExit);
 		GameObject bgContainer = this.objectItem.gameObject.transform.GetChild(0).gameObject;
 		GameObject arrowImage = bgContainer.transform.GetChild(0).gameObject;
 
-		Vector3 PositionEndOLD = new Vector3 (0, 0, 0);
-		Vector3 PositionEndNew = new Vector3 (0, 0, 0);
-		if (tmp == 0) {
-			PositionEndNew = new Vector3 (-99, 0, 0);
-		} else if (tmp == 90) {
-			PositionEndNew = new Vector3 (0, 99, 0);
-		} else if (tmp == -90) {
-			PositionEndNew = new Vector3 (0, -99, 0);
-		} else if (tmp == 180) {
-			PositionEndNew = new Vector3 (99, 0, 0);
-		} else if (tmp == -180) {
-			PositionEndNew = new Vector3 (99, 0, 0);
-		} else if (tmp == 270) {
-			PositionEndNew = new Vector3 (0, -99, 0);
-		} else if (tmp == -270) {
-			PositionEndNew = new Vector3 (0, 99, 0);
+		Vector3 positionExit = new Vector3 (0, 0, 0);
+		Vector3 positionEnter = new Vector3 (0, 0, 0);
+		if (angleEnter == 0) {
+			positionEnter = new Vector3 (-99, 0, 0);
+		} else if (angleEnter == 90) {
+			positionEnter = new Vector3 (0, 99, 0);
+		} else if (angleEnter == -90) {
+			positionEnter = new Vector3 (0, -99, 0);
+		} else if (angleEnter == 180) {
+			positionEnter = new Vector3 (99, 0, 0);
+		} else if (angleEnter == -180) {
+			positionEnter = new Vector3 (99, 0, 0);
+		} else if (angleEnter == 270) {
+			positionEnter = new Vector3 (0, -99, 0);
+		} else if (angleEnter == -270) {
+			positionEnter = new Vector3 (0, 99, 0);
 		} 
 
-		if (tmp_end == 0) {
-			PositionEndOLD = new Vector3 (99, 0, 0);
-		} else if (tmp_end == 90) {
-			PositionEndOLD = new Vector3 (0, -99, 0);
-		} else if (tmp_end == -90) {
-			PositionEndOLD = new Vector3 (0, 99, 0);
-		} else if (tmp_end == 180) {
-			PositionEndOLD = new Vector3 (-99, 0, 0);
-		} else if (tmp_end == -180) {
-			PositionEndOLD = new Vector3 (-99, 0, 0);
-		} else if (tmp_end == 270) {
-			PositionEndOLD = new Vector3 (0, 99, 0);
-		} else if (tmp_end == -270) {
-			PositionEndOLD = new Vector3 (0, -99, 0);
+		if (angleExit == 0) {
+			positionExit = new Vector3 (99, 0, 0);
+		} else if (angleExit == 90) {
+			positionExit = new Vector3 (0, -99, 0);
+		} else if (angleExit == -90) {
+			positionExit = new Vector3 (0, 99, 0);
+		} else if (angleExit == 180) {
+			positionExit = new Vector3 (-99, 0, 0);
+		} else if (angleExit == -180) {
+			positionExit = new Vector3 (-99, 0, 0);
+		} else if (angleExit == 270) {
+			positionExit = new Vector3 (0, 99, 0);
+		} else if (angleExit == -270) {
+			positionExit = new Vector3 (0, -99, 0);
 		} 
 
-		RectTransform ImgmTrans = (RectTransform)arrowImage.transform;
+		RectTransform arrowImageTrans = (RectTransform)arrowImage.transform;
 
 
-		ImgmTrans.localScale = new Vector3 (1, 1, 1);
+		arrowImageTrans.localScale = new Vector3 (1, 1, 1);
 		this.isAnimating = true;
 		Debug.Log ("arrow animation go");
 
-		LeanTween.move (ImgmTrans, PositionEndNew, 0.2f).setOnComplete (() => {
+		LeanTween.move (arrowImageTrans, positionEnter, 0.2f).setOnComplete (() => {
 			Debug.Log("Arrow animation go end, start another one");
 
-			ImgmTrans.localScale = new Vector3 (1, 1, 1);
+			arrowImageTrans.localScale = new Vector3 (1, 1, 1);
 
-			LeanTween.move (ImgmTrans, PositionEndOLD, 0.001f).setOnComplete (() => {
+			LeanTween.move (arrowImageTrans, positionExit, 0.001f).setOnComplete (() => {
 				this.isAnimating = false;
 			});
 

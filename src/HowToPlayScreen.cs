@@ -152,8 +152,8 @@ public class HowToPlayScreen : MonoBehaviour {
 		}
 	}
 
-	void setPageControl(int p) {
-		pageCurrent = p;
+	void setPageControl(int page) {
+		pageCurrent = page;
 		btn1.GetComponent<Image>().sprite = dot;
 		btn2.GetComponent<Image>().sprite = dot;
 		btn3.GetComponent<Image>().sprite = dot;
@@ -168,19 +168,19 @@ public class HowToPlayScreen : MonoBehaviour {
 		content5.GetComponent<HelpContent>().stopVideo();
 		content6.GetComponent<HelpContent>().stopVideo();				
 		
-		if (p == 0) {
+		if (page == 0) {
 			btn1.GetComponent<Image>().sprite = dotActive;		
 			content1.GetComponent<HelpContent>().startVideo();	
-		} else if (p == 1) {
+		} else if (page == 1) {
 			btn2.GetComponent<Image>().sprite = dotActive;
 			content2.GetComponent<HelpContent>().startVideo();	
-		} else if (p == 2) {
+		} else if (page == 2) {
 			btn3.GetComponent<Image>().sprite = dotActive;
 			content3.GetComponent<HelpContent>().startVideo();	
-		} else if (p == 3) {
+		} else if (page == 3) {
 			btn4.GetComponent<Image>().sprite = dotActive;
 			content4.GetComponent<HelpContent>().startVideo();	
-		} else if (p == 4) {
+		} else if (page == 4) {
 			btn5.GetComponent<Image>().sprite = dotActive;
 			content5.GetComponent<HelpContent>().startVideo();	
 		} else {

@@ -54,10 +54,10 @@ public class LevelContainerPage : MonoBehaviour
             startX = this.startX + this.startW * (i % 4) + (640 * Mathf.CeilToInt(i / this.countItemInPage));
             startY = this.startY - (this.startW * Mathf.CeilToInt((i % this.countItemInPage) / 4));
 
-            Vector2 position1 = itemObject.transform.position;
-            position1.x = startX;
-            position1.y = startY;
-            itemTransform.anchoredPosition = position1;
+            Vector2 position = itemObject.transform.position;
+            position.x = startX;
+            position.y = startY;
+            itemTransform.anchoredPosition = position;
 		    var t = itemObject.GetComponent<ItemLevel>();
 		    t.addData(this.levels[i], isActive);
 		    isActive = this.levels[i].isPlay == 1;

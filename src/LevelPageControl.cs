@@ -1,6 +1,6 @@
 /*
  * Draws one dot per page in a centred row and marks the current page's dot with the active sprite.
- * createContent clears old children, makes c dots and positions them. setActivePage then swaps
+ * createContent clears old children, makes count dots and positions them. setActivePage then swaps
  * sprites and records the page index, which getPageCurrent returns. Start must have run before
  * createContent so that listDot exists.
  */
@@ -26,10 +26,10 @@ public class LevelPageControl : MonoBehaviour
     // Update is called once per frame
     void Update(){}
 
-    public void createContent(int c){
+    public void createContent(int count){
         this.removeAllContent();
         this.listDot.Clear();
-        for (int i = 0; i < c; i++)
+        for (int i = 0; i < count; i++)
         {
             GameObject itemObject = Instantiate(this.btnDot, transform.position, Quaternion.identity) as GameObject;
             this.listDot.Add(itemObject);
@@ -56,11 +56,11 @@ public class LevelPageControl : MonoBehaviour
     }
 
     /// <summary>
-    /// c must be a valid index into listDot. Every dot is reset to the plain sprite before the
+    /// page must be a valid index into listDot. Every dot is reset to the plain sprite before the
     /// chosen one is lit.
     /// </summary>
-    public void setActivePage(int c){
-        this.pageCurrent = c;
+    public void setActivePage(int page){
+        this.pageCurrent = page;
         if (this.listDot.Count > 0)
         {
             for (int i = 0; i < this.listDot.Count; i++)
@@ -68,7 +68,7 @@ public class LevelPageControl : MonoBehaviour
                 GameObject itemObject = (GameObject)this.listDot[i];
                 itemObject.GetComponent<Image>().sprite = this.dot;
             }
-            GameObject selected = (GameObject)this.listDot[c];
+            GameObject selected = (GameObject)this.listDot[page];
             selected.GetComponent<Image>().sprite = this.dotActive;
         }
     }
@@ -89,10 +89,10 @@ public class LevelPageControl : MonoBehaviour
                 GameObject itemObject = (GameObject)this.listDot[i];
                 var itemTransform = (RectTransform)itemObject.transform;
                 itemTransform.localScale = new Vector3(1f, 1f, 1f);
-                Vector2 position1 = itemObject.transform.position;
-                position1.x = startPosX + ( (i) * 35);
-                position1.y = startPosY;
-                itemTransform.anchoredPosition = position1;
+                Vector2 position = itemObject.transform.position;
+                position.x = startPosX + ( (i) * 35);
+                position.y = startPosY;
+                itemTransform.anchoredPosition = position;
             }
         }
     }

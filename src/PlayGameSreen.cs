@@ -60,7 +60,7 @@ public class PlayGameSreen : MonoBehaviour {
 
 	private int levelCurrent;
 	private int levelBackup;
-	private int countDistination;
+	private int countDestination;
 	private int star;
 	private Vector2 fingerStartPos  = Vector2.zero;
 	private float fingerStartTime;
@@ -200,14 +200,14 @@ public class PlayGameSreen : MonoBehaviour {
 		}
 		else
 		{
-			Vector3 mousePostion = Input.mousePosition;
+			Vector3 mousePosition = Input.mousePosition;
 			if(Input.GetMouseButtonDown(0))
 			{
-				mouseStart = mousePostion;
+				mouseStart = mousePosition;
 			}
 			else if(Input.GetMouseButtonUp(0))
 			{
-				mouseEnd = mousePostion;
+				mouseEnd = mousePosition;
 				mouseStart = Camera.main.ScreenToWorldPoint(mouseStart);
 				mouseEnd = Camera.main.ScreenToWorldPoint(mouseEnd);
 				direction = new Vector2(mouseEnd.x, mouseEnd.y) - new Vector2(mouseStart.x, mouseStart.y);
@@ -285,7 +285,7 @@ public class PlayGameSreen : MonoBehaviour {
 		showCoins();
 		listStepHint = new List<string>();
 		GlobalVar.SharedInstance.countArrowWin = 0;
-		countDistination = 0;
+		countDestination = 0;
 		star = 0;
 		levelBackup = levelCurrent;
 		GlobalVar.SharedInstance.levelSelected = Database.SharedInstance.getLevel(levelCurrent);
@@ -360,22 +360,22 @@ public class PlayGameSreen : MonoBehaviour {
 	{	
 		if(data.Count>0)
 		{
-			for(int louter = 0; louter<data.Count;louter++)
+			for(int row = 0; row<data.Count;row++)
 			{
 				List<GameItem> items = new List<GameItem>();
 				List<GameItem> itemCombos = new List<GameItem>();
-				for(int linner=0;linner<data[louter].Count;linner++)
+				for(int col=0;col<data[row].Count;col++)
 				{
-					String txt = data[louter][linner];
+					String txt = data[row][col];
 					string[] lineItem = txt.Split('-');
 					
 					GameItem destination,arrow, combo, border;
 					for(int k=0;k<lineItem.Length;k++)
 					{
-						destination = newDestination(lineItem[k],louter,linner);
-						combo = newCombo(lineItem[k],louter,linner);
-						arrow = newArrows(lineItem[k],louter,linner);
-						border = newBorder(lineItem[k],louter,linner);
+						destination = newDestination(lineItem[k],row,col);
+						combo = newCombo(lineItem[k],row,col);
+						arrow = newArrows(lineItem[k],row,col);
+						border = newBorder(lineItem[k],row,col);
 						if(combo!=null)
 						{
 							itemCombos.Add(combo);
@@ -387,18 +387,18 @@ public class PlayGameSreen : MonoBehaviour {
 						else if(destination!=null)
 						{
 							items.Add(destination);
-							countDistination++;
+							countDestination++;
 						}
 						else if(border!=null)
 						{
 							items.Add(border);
 						}
 					}
-					if(items.Count<=linner)
+					if(items.Count<=col)
 					{
 						items.Add(null);			
 					}
-					if(itemCombos.Count<=linner)
+					if(itemCombos.Count<=col)
 					{
 						itemCombos.Add(null);			
 					}
@@ -758,7 +758,7 @@ public class PlayGameSreen : MonoBehaviour {
 	}
 	private void checkWin()
 	{
-		if(!isWinGame && GlobalVar.SharedInstance.countArrowWin == countDistination)
+		if(!isWinGame && GlobalVar.SharedInstance.countArrowWin == countDestination)
 		{
 			Debug.Log("WIN");
 			star = GlobalVar.SharedInstance.getStarFromTimer(timeRemaining, GlobalVar.SharedInstance.levelSelected.idPackage);
@@ -951,7 +951,7 @@ public class PlayGameSreen : MonoBehaviour {
 				{
 					Debug.Log("mapBackup");
 					map = mapTemp.map;
-					resetPossitionItem();
+					resetPositionItem();
 					reCheckArrowWin();
 				}
 			}
@@ -971,11 +971,11 @@ public class PlayGameSreen : MonoBehaviour {
 			checkStatusMusic();
 		}
 	}
-	private void showPopupEndGame(int s, int c, int u)
+	private void showPopupEndGame(int stars, int coins, int unlock)
 	{
 		CancelInvoke("onResumPauseGame");
 		isPauseGame = true;
-		popupEndGame.GetComponent<PopupEndGame>().show(s,c,u);
+		popupEndGame.GetComponent<PopupEndGame>().show(stars,coins,unlock);
 	}
 	private void showPopupRemindLogin()
 	{
@@ -1001,7 +1001,7 @@ public class PlayGameSreen : MonoBehaviour {
 		}
 	}
 	
-	private void resetPossitionItem()
+	private void resetPositionItem()
 	{
 		for(int i=0;i<map.Count;i++)
 		{
@@ -1010,9 +1010,9 @@ public class PlayGameSreen : MonoBehaviour {
 				GameItem item = map[i][j];
 				if(item!=null && item.type == "arrow")
 				{					
-					item.checkRetoreComboi(mapCombo, map, item.row, item.col);
+					item.checkRestoreComboi(mapCombo, map, item.row, item.col);
 					item.resetPosition();
-					item.checkRetoreComboi(mapCombo, map, item.row, item.col);
+					item.checkRestoreComboi(mapCombo, map, item.row, item.col);
 				}
 			}
 		}

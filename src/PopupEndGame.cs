@@ -42,9 +42,9 @@ public class PopupEndGame : MonoBehaviour
 	{
 	
 	}
-	public void show(int star = 0, int coins = 0, int u = 0)
+	public void show(int star = 0, int coins = 0, int unlock = 0)
 	{
-		isUnlock = u;
+		isUnlock = unlock;
 		txtMessage.text = string.Empty;
 		txtGold.text = coins.ToString ();
 		this.gameObject.SetActive (true);
@@ -59,22 +59,22 @@ public class PopupEndGame : MonoBehaviour
 			LeanTween.scale (star1.gameObject.GetComponent<RectTransform> (), new Vector3 (1, 1, 1), 0.5f).setEase (LeanTweenType.easeOutBack).setDelay (1f);
 			LeanTween.scale (star2.gameObject.GetComponent<RectTransform> (), new Vector3 (1, 1, 1), 0.5f).setEase (LeanTweenType.easeOutBack).setDelay (1.3f);	
 			LeanTween.scale (star3.gameObject.GetComponent<RectTransform> (), new Vector3 (1, 1, 1), 0.5f).setEase (LeanTweenType.easeOutBack).setDelay (1.6f).setOnComplete(()=>{
-				checkAndShowInterstital();
+				checkAndShowInterstitial();
 			});
 		}
 		else if (star == 2) {
 			LeanTween.scale (star1.gameObject.GetComponent<RectTransform> (), new Vector3 (1, 1, 1), 0.5f).setEase (LeanTweenType.easeOutBack).setDelay (1f);
 			LeanTween.scale (star2.gameObject.GetComponent<RectTransform> (), new Vector3 (1, 1, 1), 0.5f).setEase (LeanTweenType.easeOutBack).setDelay (1.3f).setOnComplete(()=>{
-				checkAndShowInterstital();
+				checkAndShowInterstitial();
 			});	
 		}
 		else if (star == 1) {
 			LeanTween.scale (star1.gameObject.GetComponent<RectTransform> (), new Vector3 (1, 1, 1), 0.5f).setEase (LeanTweenType.easeOutBack).setDelay (1f).setOnComplete(()=>{
-				checkAndShowInterstital();
+				checkAndShowInterstitial();
 			});
 		} else {
 			LeanTween.scale (star1.gameObject.GetComponent<RectTransform> (), new Vector3 (0, 0, 0), 0.5f).setEase (LeanTweenType.easeOutBack).setDelay (0.8f).setOnComplete(()=>{
-				checkAndShowInterstital();
+				checkAndShowInterstitial();
 			});
 		}
 	}
@@ -84,13 +84,13 @@ public class PopupEndGame : MonoBehaviour
 			this.gameObject.SetActive (false);
 		});
 		mainGame.GetComponent<PlayGameSreen> ().resumGame ();
-		//hide interstital
+		//hide interstitial
 		GameObject g = GameObject.Find("BannerAdmob");
 		if (g != null) {
 			g.GetComponent<BannerAdmob> ().stopInterstitial ();
 		}
 	}
-	void checkAndShowInterstital(){
+	void checkAndShowInterstitial(){
 		GameObject g = GameObject.Find("BannerAdmob");
 		if (g != null) {
 			if(g.GetComponent<BannerAdmob> ().bannerType == 1) //mean show interstitial

@@ -75,9 +75,9 @@ public class PopupRemindLogin : MonoBehaviour
 			if (go_server != null) {
 				string fb_id = GlobalVar.SharedInstance.user.getFBID ();
 				string email = GlobalVar.SharedInstance.user.getEmail ();
-				string full_nane = GlobalVar.SharedInstance.user.getFullName ();
-				Debug.Log (" begin login server "+fb_id+" email "+email+" full_nane "+full_nane);
-				go_server.GetComponent<ServerConnection>().postLogin(this.gameObject,"callBackLogin",fb_id,email,full_nane);
+				string full_name = GlobalVar.SharedInstance.user.getFullName ();
+				Debug.Log (" begin login server "+fb_id+" email "+email+" full_name "+full_name);
+				go_server.GetComponent<ServerConnection>().postLogin(this.gameObject,"callBackLogin",fb_id,email,full_name);
 			}
 		}
 	}
@@ -99,9 +99,9 @@ public class PopupRemindLogin : MonoBehaviour
 					GlobalVar.SharedInstance.getUserCache ();
 					string email = GlobalVar.SharedInstance.user.getEmail ();
 					string secret_key = GlobalVar.SharedInstance.user.getKey();
-					int chip = GlobalVar.SharedInstance.user.getGolds();
+					int golds = GlobalVar.SharedInstance.user.getGolds();
 					string levels = Database.SharedInstance.getListLevels ();
-					go_server.GetComponent <ServerConnection> ().postSyncData (this.gameObject, "callBackSyncData", email, secret_key, chip, levels);
+					go_server.GetComponent <ServerConnection> ().postSyncData (this.gameObject, "callBackSyncData", email, secret_key, golds, levels);
 				}
 				mainGame.GetComponent<PlayGameSreen>().loadInfoUser();
 			}

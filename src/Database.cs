@@ -150,7 +150,7 @@ public class Database
         }
     }
 
-    private void updateCoinsForUser(int coins)
+    public void updateCoinsForUser(int coins)
     {
         GlobalVar.SharedInstance.user.setGolds(GlobalVar.SharedInstance.user.getGolds() + coins);
         GlobalVar.SharedInstance.user.saveInfoToCache();

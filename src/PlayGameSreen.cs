@@ -1079,8 +1079,7 @@ public class PlayGameSreen : MonoBehaviour {
 	public void showScreenInAppPurchase()
 	{
 		InAppPurchase.showPurchase("coins", (int coins) => {
-			GlobalVar.SharedInstance.user.setGolds(GlobalVar.SharedInstance.user.getGolds()+coins);
-			GlobalVar.SharedInstance.user.saveInfoToCache();
+			Database.SharedInstance.updateCoinsForUser(coins);
 			showCoins();
 		});
 	}
